@@ -187,7 +187,7 @@ public class BasicEnemyAI : MonoBehaviour {
                 var ob = other.GetComponent<Obstacle>();
                 // Single-lane obstacles kill only cars; double-laned ones kill any non-fat enemy
                 // unless the invincibility flag is set (for example during a jump).
-                if (ob.type == Obstacle.Type.Obstacle && (isCar || ob.doubleLaned) && !isInvincibleToObstacles) {
+                if (ob.type == Obstacle.Type.Solid && (isCar || ob.doubleLaned) && !isInvincibleToObstacles) {
                     lives.Kill();
                 }
             }

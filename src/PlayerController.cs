@@ -223,7 +223,7 @@ public class PlayerController : MonoBehaviour
             return;
         }
 
-        if (upInput && move.NextLane() != BasicMovement.Lane.Upper) {
+        if (upInput && move.NextLane() != BasicMovement.Lane.One) {
             move.GoToLane(move.NextLane() - 1);
             animator.SetTrigger(upId);
 			audioSource.PlayOneShot(steerSound);
