@@ -241,6 +241,7 @@ public class BasicEnemyAI : MonoBehaviour {
             gameplay.ApplyBonus(GetComponent<BonusContainer>(), transform.position);
             audioSource.PlayOneShot(dieSound);
             gameplay.DecreasEnemiesCount();
+            gameplay.LegrethaSpeech();
 
             // Removes only this component; the object stays so the die animation can play.
             Destroy(this);

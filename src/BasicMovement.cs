@@ -102,6 +102,7 @@ public class BasicMovement : MonoBehaviour {
     }
 
     public int BounceToAnotherLane() {
+        Lane oldLane = curLane;
         Lane newLane = curLane;
         // Retries until the lane differs, so it needs at least two lanes or the loop never ends.
         while (newLane == curLane)
@@ -110,18 +111,19 @@ public class BasicMovement : MonoBehaviour {
         GoToLane(newLane);
         isBouncing = true;
 
-        // Signed lane step: newLane minus curLane, which is already newLane after GoToLane unless
+        // Signed lane step: the lane now headed for minus the lane before the move; 0 when
         // bouncing blocked it.
-        return (int) newLane + 1 - ((int) curLane + 1);
+        return (int) curLane - (int) oldLane;
     }
 
     public int BounceToRandomLane() {
+        Lane oldLane = curLane;
         Lane newLane = (Lane) UnityEngine.Random.Range(0, (int) MaxLane() + 1);
 
         GoToLane(newLane);
         isBouncing = true;
 
-        return (int) newLane + 1 - ((int) curLane + 1);
+        return (int) curLane - (int) oldLane;
     }
 
     public void GoToLane(BasicMovement.Lane l) {

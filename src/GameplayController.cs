@@ -599,9 +599,9 @@ public class GameplayController : MonoBehaviour
 
         /* Obstacle spawning */
         int spawnChance = Random.Range(0, 100);
-        // Random.Range(0, 100) returns 0..99, and the check uses <=. A probability of 0 therefore
-        // still passes about one roll in a hundred.
-        if (spawnChance <= state.obstacleProbability && state.obstacles.Length > 0)
+        // Random.Range(0, 100) returns 0..99, so a probability of 0 never passes and 100 always
+        // does.
+        if (spawnChance < state.obstacleProbability && state.obstacles.Length > 0)
         {
             BasicMovement.Lane lane = (BasicMovement.Lane)Random.Range(0, (int)BasicMovement.MaxLane() + 1);
             Vector3 position = lanes[(int)lane];
@@ -636,14 +636,13 @@ public class GameplayController : MonoBehaviour
         spawnChance = Random.Range(0, 100);
         // When no enemies are left, a spawn is forced whatever the probability. The enemies array
         // must then not be empty.
-        if (enemiesCount == 0 || (spawnChance <= state.enemyProbability && state.enemies.Length > 0))
+        if (enemiesCount == 0 || (spawnChance < state.enemyProbability && state.enemies.Length > 0))
         {
             for (int i = 0; i < state.spawnAtOnceEnemies; i++)
             {
-                // Hitting the cap returns from the whole method, so no bonuses are rolled on that
-                // tick.
+                // Hitting the cap ends the loop; bonuses are still rolled on that tick.
                 if (enemiesCount >= state.maximumEnemiesCount)
-                    return; // maximum enemies on scene
+                    break; // maximum enemies on scene
                 enemiesCount++;
 
                 BasicMovement.Lane lane = (BasicMovement.Lane)Random.Range(0, (int)BasicMovement.MaxLane() + 1);
@@ -677,8 +676,8 @@ public class GameplayController : MonoBehaviour
             }
         }
 
-        // The range is widened past 100 when the bonus chances add up to more than 100. Ranges are
-        // split with strict comparisons, so rolls exactly on a boundary spawn nothing.
+        // The range is widened past 100 when the bonus chances add up to more than 100. Each range
+        // starts where the one before ends, so a roll below their sum always spawns a bonus.
         spawnChance = Random.Range(0, Mathf.Max(100, state.coinProbability + state.fuelProbability + state.ammoProbability));
         if (spawnChance < state.coinProbability) // coins
         {
@@ -693,13 +692,13 @@ public class GameplayController : MonoBehaviour
                 offsetX += width;
             }
         }
-        else if (spawnChance > state.coinProbability && spawnChance < state.coinProbability + state.fuelProbability) // fuel
+        else if (spawnChance >= state.coinProbability && spawnChance < state.coinProbability + state.fuelProbability) // fuel
         {
             BasicMovement.Lane lane = (BasicMovement.Lane)Random.Range(0, (int)BasicMovement.MaxLane() + 1);
             GameObject bonus = Instantiate(bonusFuel, lanes[(int)lane] + new Vector3(camWidth / 2f + bonusFuel.GetComponent<SpriteRenderer>().bounds.size.x, 0f, 0f), Quaternion.identity);
             bonus.GetComponent<ObjectMove>().Setup(this);
         }
-        else if (spawnChance > state.coinProbability + state.fuelProbability && spawnChance < state.coinProbability + state.fuelProbability + state.ammoProbability) // ammo
+        else if (spawnChance >= state.coinProbability + state.fuelProbability && spawnChance < state.coinProbability + state.fuelProbability + state.ammoProbability) // ammo
         {
             BasicMovement.Lane lane = (BasicMovement.Lane)Random.Range(0, (int)BasicMovement.MaxLane() + 1);
             GameObject bonus = Instantiate(bonusAmmo, lanes[(int)lane] + new Vector3(camWidth / 2f + bonusAmmo.GetComponent<SpriteRenderer>().bounds.size.x, 0f, 0f), Quaternion.identity);

@@ -74,7 +74,7 @@ public class ParabolicProjectile : MonoBehaviour
         float distance = Vector3.Distance(originPos, targetPos);
         if (distance / speed < minimalAirTime)
         {
-            linearSpeed = minimalAirTime / distance;
+            linearSpeed = distance / minimalAirTime;
         }
         else
         {

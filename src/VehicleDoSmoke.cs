@@ -58,9 +58,9 @@ public class VehicleDoSmoke : MonoBehaviour
         }
         tick = Time.timeSinceLevelLoad;
         // No effect at full lives. In Random mode Random.Range(0, 100) yields 0 to 99, so an
-        // effect is spawned for probability + 1 of 100 values; 25 gives 26%. Timer mode spawns on
+        // effect is spawned for probability of 100 values; 25 gives 25%. Timer mode spawns on
         // every interval.
-        if (prevLives == lives.maxLives || (Random.Range(0, 100) > probability && type == Type.Random))
+        if (prevLives == lives.maxLives || (Random.Range(0, 100) >= probability && type == Type.Random))
         {
             return;
         }

@@ -20,16 +20,20 @@ public static class Play
     }
 
     /// <summary>
-    /// Starts a gameplay level the way the menu or the map sets it.
+    /// Starts a gameplay level the way the menu or the map sets it; a quiet level spawns nothing.
     /// </summary>
-    public static GameplayController Level(int levelID, GameplayController.GameMode mode = GameplayController.GameMode.Arcade, bool immortal = false)
+    public static GameplayController Level(int levelID, GameplayController.GameMode mode = GameplayController.GameMode.Arcade, bool immortal = false, bool quiet = false)
     {
         GameplayController.mode = mode;
         GameplayController.levelID = levelID;
         typeof(GameplayController).GetField("playerImmortal", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, immortal);
         Start("Gameplay");
+        var game = Object.FindObjectOfType<GameplayController>();
+        var states = game.levels[levelID].difficultyStates;
+        for (int i = 0; quiet && i < states.Length; i++)
+            states[i] = new LevelDescriptor.DifficultyState { name = states[i].name, message = states[i].message, durationDistance = states[i].durationDistance };
         Do("wait 0.1");
-        return Object.FindObjectOfType<GameplayController>();
+        return game;
     }
 
     /// <summary>
