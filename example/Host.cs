@@ -25,7 +25,7 @@ public static class Host
     }
 
     /// <summary>
-    /// Registers the scenes, then loads the named one in a first frame.
+    /// Registers the scenes, loads the named one in a first frame and starts it in a second.
     /// </summary>
     public static void Start(string scene)
     {
@@ -36,6 +36,7 @@ public static class Host
             Engine.SceneLoaded += name => Console.WriteLine("Scene: " + name);
         }
         SceneManager.LoadScene(scene);
+        Engine.Frame(FrameTime);
         Engine.Frame(FrameTime);
     }
 

@@ -2,6 +2,7 @@
 using System.IO;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -9,13 +10,15 @@ using Xunit;
 public static class Play
 {
     /// <summary>
-    /// A fresh run: no saved values, a fixed seed, the scene loaded in a first frame.
+    /// A fresh run: no saved values, a fixed seed, the scene loaded in a first frame. An immortal
+    /// player is the gameplay's own debug switch.
     /// </summary>
-    public static void Start(string scene, int seed = 1)
+    public static void Start(string scene, int seed = 1, bool immortal = false)
     {
         Engine.Reset();
         PlayerPrefs.DeleteAll();
         Random.InitState(seed);
+        typeof(GameplayController).GetField("playerImmortal", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, immortal);
         Host.Start(scene);
     }
 
@@ -26,8 +29,7 @@ public static class Play
     {
         GameplayController.mode = mode;
         GameplayController.levelID = levelID;
-        typeof(GameplayController).GetField("playerImmortal", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, immortal);
-        Start("Gameplay");
+        Start("Gameplay", 1, immortal);
         var game = Object.FindObjectOfType<GameplayController>();
         var states = game.levels[levelID].difficultyStates;
         for (int i = 0; quiet && i < states.Length; i++)
@@ -47,11 +49,37 @@ public static class Play
         return output.ToString();
     }
 
+    public static string Scene => SceneManager.GetActiveScene().name;
+
+    public static string Text(string name) => Find<UnityEngine.UI.Text>(name).text;
+
     public static T Find<T>(string name) where T : Component
     {
         foreach (T component in Object.FindObjectsOfType(typeof(T)))
             if (component.name == name)
                 return component;
         return null;
+    }
+
+    /// <summary>
+    /// Puts a copy of a prefab at a place, joined to the gameplay the way its spawner joins it.
+    /// </summary>
+    public static GameObject Put(GameObject prefab, Vector3 position, GameplayController game)
+    {
+        var copy = Object.Instantiate(prefab, position, Quaternion.identity);
+        copy.GetComponent<ObjectMove>()?.Setup(game);
+        copy.GetComponent<BasicEnemyAI>()?.Setup(game);
+        return copy;
+    }
+
+    /// <summary>
+    /// Ends the run the way a crash does, once the start's immortality is over, and waits for
+    /// the game over screen.
+    /// </summary>
+    public static void Crash(GameplayController game)
+    {
+        Do("wait 3");
+        game.Player().GetComponent<LivesContainer>().Kill();
+        Do("wait 5");
     }
 }
