@@ -87,7 +87,7 @@ namespace UnityEngine
                 if (b.started && Runs(b))
                     Send(b, "Update");
             foreach (var routine in routines.ToList())
-                if (!routine.owner || !routine.owner.isActiveAndEnabled)
+                if (!routine.owner || !routine.owner.gameObject.activeInHierarchy)
                     routines.Remove(routine);
                 else if (Time.frameCount >= routine.resumeFrame && Time.time >= routine.resumeAt)
                     Step(routine);

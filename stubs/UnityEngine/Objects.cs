@@ -202,7 +202,6 @@ namespace UnityEngine
         public override string name { get => gameObject.name; set => gameObject.name = value; }
 
         public T GetComponent<T>() => gameObject.GetComponent<T>();
-        public bool TryGetComponent<T>(out T component) => gameObject.TryGetComponent(out component);
         public bool CompareTag(string other) => gameObject.CompareTag(other);
     }
 

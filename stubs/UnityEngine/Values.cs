@@ -160,7 +160,7 @@ namespace UnityEngine
 
     public enum CursorMode { Auto, ForceSoftware }
 
-    public enum TextAnchor { MiddleLeft, MiddleCenter, MiddleRight }
+    public enum TextAnchor { MiddleLeft, MiddleRight }
 
     [AttributeUsage(AttributeTargets.Field)]
     public class SerializeField : Attribute
