@@ -6,10 +6,7 @@ public class EnemyTests
 {
     private static GameObject Spawn(GameplayController game, string name, Vector3 position)
     {
-        var prefab = game.levels[3].difficultyStates[1].enemies.First(e => e.name == name);
-        var enemy = Object.Instantiate(prefab, position, Quaternion.identity);
-        enemy.GetComponent<BasicEnemyAI>().Setup(game);
-        return enemy;
+        return Play.Put(game.levels[3].difficultyStates[1].enemies.First(e => e.name == name), position, game);
     }
 
     [Fact]
@@ -38,13 +35,13 @@ public class EnemyTests
     {
         var game = Play.Level(1, immortal: true, quiet: true);
         var spear = Object.Instantiate(game.levels[3].difficultyStates[1].enemies.First(e => e.name == "spearman").GetComponent<BasicEnemyAI>().projectile);
-        var throw_ = spear.GetComponent<ParabolicProjectile>();
+        var spearThrow = spear.GetComponent<ParabolicProjectile>();
         var target = new Vector3(1f, 6f, 0f);
-        throw_.Setup(game, new Vector3(-1f, 6f, 0f), target);
+        spearThrow.Setup(game, new Vector3(-1f, 6f, 0f), target);
         Play.Do("wait 0.7");
-        Assert.True(Vector3.Distance(throw_.projectile.transform.position, target) > 0.5f);
+        Assert.True(Vector3.Distance(spearThrow.projectile.transform.position, target) > 0.5f);
         Play.Do("wait 0.4");
-        Assert.True(Vector3.Distance(throw_.projectile.transform.position, target) < 0.5f);
+        Assert.True(Vector3.Distance(spearThrow.projectile.transform.position, target) < 0.5f);
     }
 
     [Fact]
