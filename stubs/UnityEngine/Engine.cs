@@ -31,7 +31,6 @@ namespace UnityEngine
         internal static string pendingSingle;
         internal static readonly List<string> pendingAdditive = new List<string>();
         internal static readonly List<string> pendingUnload = new List<string>();
-        internal static readonly List<string> loadedScenes = new List<string>();
         private static readonly Dictionary<string, Action> builders = new Dictionary<string, Action>();
         private static readonly List<Routine> routines = new List<Routine>();
         private static HashSet<(Collider2D, Collider2D)> contacts = new HashSet<(Collider2D, Collider2D)>();
@@ -107,15 +106,13 @@ namespace UnityEngine
         /// </summary>
         public static void Reset()
         {
-            foreach (var root in objects.Where(o => o.transform.parent is null).ToList())
-                Remove(root);
+            RemoveRoots(o => true);
             routines.Clear();
             contacts.Clear();
             destroyQueue.Clear();
             pendingSingle = activeScene = sceneForNewObjects = null;
             pendingAdditive.Clear();
             pendingUnload.Clear();
-            loadedScenes.Clear();
             Time.timeScale = 1f;
             Time.time = Time.timeSinceLevelLoad = 0f;
             Input.keysDown.Clear();
@@ -245,21 +242,15 @@ namespace UnityEngine
             }
             if (pendingSingle != null)
             {
-                foreach (var root in objects.Where(o => o.transform.parent is null).ToList())
-                    Remove(root);
+                RemoveRoots(o => true);
                 routines.Clear();
-                loadedScenes.Clear();
                 activeScene = pendingSingle;
                 pendingSingle = null;
                 Time.timeSinceLevelLoad = 0f;
                 Build(activeScene);
             }
             foreach (var name in pendingUnload)
-            {
-                foreach (var root in objects.Where(o => o.scene == name && o.transform.parent is null).ToList())
-                    Remove(root);
-                loadedScenes.Remove(name);
-            }
+                RemoveRoots(o => o.scene == name);
             pendingUnload.Clear();
             foreach (var name in pendingAdditive.ToList())
                 Build(name);
@@ -270,7 +261,6 @@ namespace UnityEngine
 
         private static void Build(string name)
         {
-            loadedScenes.Add(name);
             sceneForNewObjects = name;
             building = true;
             try
@@ -285,6 +275,15 @@ namespace UnityEngine
             foreach (var root in objects.Where(o => o.scene == name && o.transform.parent is null && o.activeSelf).ToList())
                 Wake(root);
             SceneLoaded?.Invoke(name);
+        }
+
+        /// <summary>
+        /// Removes the chosen objects at the top of the hierarchy, their children with them.
+        /// </summary>
+        private static void RemoveRoots(Func<GameObject, bool> chosen)
+        {
+            foreach (var root in objects.Where(o => o.transform.parent is null && chosen(o)).ToList())
+                Remove(root);
         }
 
         private static void Remove(Object obj)

@@ -61,7 +61,6 @@ namespace UnityEngine
             var map = new Dictionary<Object, Object>();
             var copy = CloneTree(source, map);
             copy.name = source.name + "(Clone)";
-            copy.active = source.activeSelf;
             if (parent)
                 copy.transform.SetParentRaw(parent);
             if (position.HasValue)
