@@ -97,14 +97,22 @@ public static class Host
     }
 
     /// <summary>
-    /// Prints the active texts, the active buttons, the debug labels and the cloned objects at
-    /// the root of the scene with their positions.
+    /// Prints the active texts, the active buttons and toggles, the screen and the sound, the
+    /// state of each animated object that is not a clone, the debug labels and the cloned objects
+    /// at the root of the scene with their positions.
     /// </summary>
     private static void Show(TextWriter output)
     {
         foreach (Text text in Object.FindObjectsOfType(typeof(Text)))
             output.WriteLine(text.name + ": " + text.text);
         output.WriteLine("Buttons: " + string.Join(", ", Object.FindObjectsOfType(typeof(Button)).Select(b => b.name)));
+        foreach (Toggle toggle in Object.FindObjectsOfType(typeof(Toggle)))
+            output.WriteLine(toggle.name + (toggle.isOn ? ": on" : ": off"));
+        output.WriteLine("Screen: " + Screen.width + "x" + Screen.height + (Screen.fullScreen ? " fullscreen" : " windowed")
+            + (AudioListener.pause ? ", sound paused" : ", sound on"));
+        foreach (Animator animator in Object.FindObjectsOfType(typeof(Animator)))
+            if (!animator.name.Contains("(Clone)") && animator.runtimeAnimatorController)
+                output.WriteLine(animator.name + ": " + Engine.AnimatorState(animator));
         foreach (var label in Engine.guiLabels)
             output.WriteLine("Debug: " + label);
         foreach (GameObject go in Object.FindObjectsOfType(typeof(GameObject)))

@@ -20,9 +20,10 @@ public class EnemyTests
         splash.GetComponent<DamageBringer>().amount = 5;
         Play.Do("wait 0.1");
         Assert.Null(enemy.GetComponent<BasicEnemyAI>());
-        Assert.Contains("textScore: 100", Play.Do("show"));
+        var shown = Play.Do("show");
+        Assert.Contains("textScore: 100", shown);
+        Assert.Contains("LegrethaTalk: appear", shown);
         var talk = GameObject.Find("LegrethaTalk");
-        Assert.NotNull(talk);
         Play.Do("wait 0.5");
         Assert.Contains(talk.GetComponent<AudioSource>().played, clip => game.messageGirlTalk.GetComponent<LegrethaTalk>().speech.Contains(clip));
         Play.Do("wait 3");

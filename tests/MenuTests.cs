@@ -22,10 +22,8 @@ public class MenuTests
         Play.Do("click buttonArcade");
         Assert.Equal(1, PlayerPrefs.GetInt("MenuState"));
         Host.Start("Menu");
-        var animator = Object.FindObjectOfType<MenuController>().animator;
-        Assert.True(animator.GetCurrentAnimatorStateInfo(0).IsName("ToArcade"));
-        Play.Do("click buttonStory");
-        Assert.True(animator.GetCurrentAnimatorStateInfo(0).IsName("ToStory"));
+        Assert.Contains("MenuController: ToArcade", Play.Do("show"));
+        Assert.Contains("MenuController: ToStory", Play.Do("click buttonStory", "show"));
         Assert.Equal(0, PlayerPrefs.GetInt("MenuState"));
     }
 
@@ -84,13 +82,10 @@ public class MenuTests
     public void SoundAndFullscreenOptionsApplyAndSoundIsRemembered()
     {
         Play.Start("Menu");
-        Play.Do("toggle toggleSound", "toggle toggleFullscreen");
+        Assert.Contains("Screen: 1920x1080 fullscreen, sound paused", Play.Do("toggle toggleSound", "toggle toggleFullscreen", "show"));
         Assert.Equal(0, PlayerPrefs.GetInt("Sound", 1));
-        Assert.True(AudioListener.pause);
-        Assert.True(Screen.fullScreen);
-        Assert.Equal(1920, Screen.width);
         Host.Start("Menu");
-        Assert.False(Play.Find<Toggle>("toggleSound").isOn);
+        Assert.Contains("toggleSound: off", Play.Do("show"));
     }
 
     [Fact]

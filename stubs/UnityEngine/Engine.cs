@@ -48,6 +48,8 @@ namespace UnityEngine
 
         public static IReadOnlyList<string> guiLabels => GUILayout.labels;
 
+        public static string AnimatorState(Animator animator) => animator.GetCurrentAnimatorStateInfo(0).stateName;
+
         public static void RegisterScene(string name, Action builder)
         {
             builders[name] = builder;
