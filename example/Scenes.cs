@@ -212,7 +212,6 @@ public static class Scenes
 
         var spear = Make("spear", prefabs);
         spear.tag = "Sticky";
-        spear.AddComponent<AudioSource>();
         spear.AddComponent<ObjectMove>();
         var parabolic = spear.AddComponent<ParabolicProjectile>();
         parabolic.projectile = Projectile("projectile", spear.transform, 1f, 0.2f);
@@ -494,7 +493,6 @@ public static class Scenes
         var go = Art(Make(name, parent), width, height);
         go.tag = "Projectile";
         go.AddComponent<CircleCollider2D>().radius = height;
-        go.AddComponent<AudioSource>();
         go.AddComponent<DamageBringer>().damage = DamageBringer.Type.Physical;
         go.GetComponent<DamageBringer>().amount = 1;
         return go;

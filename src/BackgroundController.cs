@@ -49,8 +49,12 @@ public class BackgroundController : MonoBehaviour
         screenHeight = height;
 
         skyLayer.size = new Vector2(width, skyLayer.size.y);
-        farLayer.size = new Vector2(width, farLayer.size.y);
-        midLayer.size = new Vector2(width, midLayer.size.y);
+        if (farLayer != null) {
+            farLayer.size = new Vector2(width, farLayer.size.y);
+        }
+        if (midLayer != null) {
+            midLayer.size = new Vector2(width, midLayer.size.y);
+        }
         roadLayer.size = new Vector2(width, roadLayer.size.y);
     }
 

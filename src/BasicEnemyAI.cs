@@ -84,7 +84,7 @@ public class BasicEnemyAI : MonoBehaviour {
             var rect = GetAbsoluteCollisionRect(GetComponent<BoxCollider2D>());
             // Shot projectiles get a target about six collider widths to the left of this enemy,
             // along its own current lane.
-            bullet.GetComponent<ShotProjectile>().Setup(gameplay, new Vector3(),
+            bullet.GetComponent<ShotProjectile>().Setup(gameplay, bulletPos,
                 new Vector3(rect.xMin - rect.width * 6, movement.LaneTransformY(movement.CurrentLane()), 0));
         } 
 
@@ -173,7 +173,7 @@ public class BasicEnemyAI : MonoBehaviour {
                             }
                         } else {
                             if (canChangeLane)
-                                SetBounceAnimation(move.BounceToAnotherLane());
+                                SetBounceAnimation(-move.BounceToAnotherLane());
                         }
                     }
                 }
@@ -211,6 +211,7 @@ public class BasicEnemyAI : MonoBehaviour {
             // another lane by a fat enemy, with the animation matching the bounce direction.
             if (other.GetComponent<BasicMovement>().IsMoving()) {
                 lives.ApplyDamage(other.GetComponent<PlayerController>().GetCollisionDamage());
+                ResetHitCooldown();
             } else {
                 if (isFat) {
                     if (other.GetComponent<BasicMovement>().BounceToAnotherLane() < 0)

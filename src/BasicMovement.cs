@@ -190,7 +190,7 @@ public class BasicMovement : MonoBehaviour {
 
             // Snaps to the lane once the remaining gap is under two frames' step size, which
             // prevents overshoot.
-            isMoving = Mathf.Abs(lanes[(int) curLane].y - transform.position.y) >= timeSpeed * laneStickTollerance;
+            isMoving = Mathf.Abs(lanes[(int) curLane].y - transform.position.y) >= Mathf.Abs(moveCoeff) * laneStickTollerance;
             if (!isMoving) {
                 SetToLane(curLane);
             }

@@ -85,8 +85,8 @@ public class ExplodableParabolicProjectile : MonoBehaviour
 
         // Runs from 1 at the start, through 0 at the midpoint, to -1 at the target, so the added
         // vertical term first lifts and then lowers the projectile. With extremum 2: |dx| 4 gives
-        // 1, 2 gives 0, 0 gives -1.
-        float magnitude = (Mathf.Abs(projectile.transform.position.x - target.x) - extremum) / extremum;
+        // 1, 2 gives 0, 0 gives -1. A throw straight up or down has no arc.
+        float magnitude = extremum > 0f ? (Mathf.Abs(projectile.transform.position.x - target.x) - extremum) / extremum : 0f;
 
         Vector2 velocity = new Vector2(linearSpeed, speed) * Time.deltaTime;
         projectile.transform.position += new Vector3(direction.x * velocity.x, direction.y * velocity.x + magnitude * velocity.y, 0f);

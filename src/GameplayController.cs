@@ -122,6 +122,7 @@ public class GameplayController : MonoBehaviour
     private float currentGameSpeed;
     private int score;
     private int gears;
+    private int gearsSaved;
     private float distance;
     private float fuel;
     private float time;
@@ -464,6 +465,7 @@ public class GameplayController : MonoBehaviour
                     if (!dontSaveProgress)
                     {
                         PlayerPrefs.SetInt("Gears", gears + PlayerPrefs.GetInt("Gears", 0));
+                        gearsSaved = gears;
                         PlayerPrefs.SetInt("Level" + levelID.ToString(), 1);
                         PlayerPrefs.Save();
                     }
@@ -737,7 +739,8 @@ public class GameplayController : MonoBehaviour
         }
 
         textGOGears.text = gearsEarned.ToString();
-        int totalGears = gearsEarned + PlayerPrefs.GetInt("Gears", 0);
+        // Gears saved when the level was finished are already in the total.
+        int totalGears = gearsEarned - gearsSaved + PlayerPrefs.GetInt("Gears", 0);
         if (!dontSaveProgress)
             PlayerPrefs.SetInt("Gears", totalGears);
 

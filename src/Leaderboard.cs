@@ -18,6 +18,7 @@ public class Leaderboard : MonoBehaviour {
 	private bool loaded;
 
 	void SnapTo(RectTransform target) {
+		Canvas.ForceUpdateCanvases();
         tableContent.anchoredPosition = new Vector2(
             tableContent.anchoredPosition.x,
             scrollRect.transform.InverseTransformPoint(tableContent.position).y

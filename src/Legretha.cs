@@ -70,6 +70,7 @@ public class Legretha : MonoBehaviour
             this.messageText.text = text;
         }
         animator.SetTrigger(appear);
+        animator.SetBool(hiding, false);
         messageTick = Time.timeSinceLevelLoad;
     }
 

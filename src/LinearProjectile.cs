@@ -69,7 +69,8 @@ public class LinearProjectile : MonoBehaviour
         {
             Destroy(gameObject);
         }
-        GetComponent<AudioSource>().PlayOneShot(hitSound);
+        // Played on an object of its own that outlives this one; at the camera it is heard in full.
+        AudioSource.PlayClipAtPoint(hitSound, Camera.main.transform.position);
     }
 
     void Update()

@@ -88,7 +88,7 @@ public class ParabolicProjectile : MonoBehaviour
     /// </summary>
     public static void DropEverySticked(Transform root)
     {
-        for (int i = 0; i < root.childCount; i++)
+        for (int i = root.childCount - 1; i >= 0; i--)
         {
             Transform obj = root.GetChild(i);
             if (obj.CompareTag("Sticky") && obj.GetComponent<ParabolicProjectile>() != null)
@@ -158,7 +158,8 @@ public class ParabolicProjectile : MonoBehaviour
         {
             Destroy(gameObject);
         }
-        GetComponent<AudioSource>().PlayOneShot(hitSound);
+        // Played on an object of its own that outlives this one; at the camera it is heard in full.
+        AudioSource.PlayClipAtPoint(hitSound, Camera.main.transform.position);
     }
 
     private void Start()
@@ -189,7 +190,7 @@ public class ParabolicProjectile : MonoBehaviour
             Vector2 destination = new Vector2(target.x, target.y);
             float distanceToDestination = (currentVec2Pos - destination).magnitude;
 
-            float magnitude = (Mathf.Abs(currentPos.x - target.x) - extremum) / extremum;
+            float magnitude = extremum > 0f ? (Mathf.Abs(currentPos.x - target.x) - extremum) / extremum : 0f;
 
             Vector2 velocity = new Vector2(linearSpeed, speed) * Time.deltaTime;
             prevPos = currentPos;

@@ -102,7 +102,7 @@ public class PlayerController : MonoBehaviour
 			// a car enemy so the two don't stay overlapped.
 			OnTriggerEnter2D(other);
 			if (other.GetComponent<BasicEnemyAI>().isCar) {
-                SetBounceAnimation(move.BounceToAnotherLane());
+                SetBounceAnimation(-move.BounceToAnotherLane());
 			}
 		}
 	}
@@ -144,7 +144,7 @@ public class PlayerController : MonoBehaviour
                 enemyCollisionStay = true;
             }
         }
-		else if (other.CompareTag("Bonus")) {
+		else if (other.CompareTag("Bonus") && gameplay) {
 			var bonus = other.GetComponent<BonusContainer>();
 			gameplay.ApplyBonus(bonus, other.transform.position);
 			if (bonus.type == BonusContainer.Type.Coin) {
@@ -236,7 +236,7 @@ public class PlayerController : MonoBehaviour
             }
             else if (enemyCollisionStay) {
                 move.GoToLane(move.NextLane() - 1);
-                animator.SetTrigger(downId);
+                animator.SetTrigger(upId);
 				audioSource.PlayOneShot(steerSound);
             }
         }

@@ -155,6 +155,7 @@ public class UpgradeController : MonoBehaviour
         PlayerPrefs.SetInt("PlayerLevel", playerLevel);
 
         gears -= upgradeCost;
+        upgradeCost = player.carLevels[Math.Min(playerLevel + 1, maxLevel)].cost;
         PlayerPrefs.SetInt("Gears", gears);
         totalGears.text = gears.ToString();
 

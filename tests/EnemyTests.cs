@@ -31,18 +31,46 @@ public class EnemyTests
         Assert.True(enemy == null);
     }
 
+    private static GameObject Projectile(GameplayController game, string enemy)
+    {
+        return Object.Instantiate(game.levels[3].difficultyStates[1].enemies.First(e => e.name == enemy).GetComponent<BasicEnemyAI>().projectile);
+    }
+
     [Fact]
-    public void AShortParabolicThrowLastsItsMinimalAirTime()
+    public void AShortParabolicThrowLastsItsMinimalAirTimeAndThrowsStraightDownLand()
     {
         var game = Play.Level(1, immortal: true, quiet: true);
-        var spear = Object.Instantiate(game.levels[3].difficultyStates[1].enemies.First(e => e.name == "spearman").GetComponent<BasicEnemyAI>().projectile);
-        var spearThrow = spear.GetComponent<ParabolicProjectile>();
+        var spearThrow = Projectile(game, "spearman").GetComponent<ParabolicProjectile>();
         var target = new Vector3(1f, 6f, 0f);
         spearThrow.Setup(game, new Vector3(-1f, 6f, 0f), target);
+        // With no span to arc over, a throw straight down still lands.
+        var drop = Projectile(game, "spearman").GetComponent<ParabolicProjectile>();
+        drop.Setup(game, new Vector3(3f, 6f, 0f), new Vector3(3f, 4f, 0f));
+        var grenade = Projectile(game, "thrower");
+        grenade.GetComponent<ExplodableParabolicProjectile>().Setup(game, new Vector3(5f, 6f, 0f), new Vector3(5f, 4f, 0f));
         Play.Do("wait 0.7");
         Assert.True(Vector3.Distance(spearThrow.projectile.transform.position, target) > 0.5f);
         Play.Do("wait 0.4");
         Assert.True(Vector3.Distance(spearThrow.projectile.transform.position, target) < 0.5f);
+        Assert.True(Mathf.Abs(drop.projectile.transform.position.y - 4f) < 0.5f);
+        Play.Do("wait 0.4");
+        Assert.True(grenade == null);
+    }
+
+    [Fact]
+    public void EverySpearStuckInTheCarDropsWhenItDies()
+    {
+        var game = Play.Level(1, quiet: true);
+        var player = game.Player();
+        Play.Do("wait 3");
+        var spears = new[] { Projectile(game, "spearman"), Projectile(game, "spearman") };
+        foreach (var spear in spears)
+            spear.GetComponent<ParabolicProjectile>().Setup(game, player.transform.position + new Vector3(4f, 0f, 0f), player.transform.position);
+        Play.Do("wait 1.1");
+        Assert.All(spears, spear => Assert.Equal(player.transform, spear.transform.parent));
+        player.GetComponent<LivesContainer>().Kill();
+        Play.Do("wait 0.1");
+        Assert.All(spears, spear => Assert.Null(spear.transform.parent));
     }
 
     [Fact]

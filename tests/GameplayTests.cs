@@ -60,8 +60,11 @@ public class GameplayTests
         Play.Do("wait 16");
         Assert.Equal(1, PlayerPrefs.GetInt("Level4"));
         Assert.Contains(UnityEngine.Analytics.Analytics.events, e => e.name == "GameFinishStory");
+        // The finished car drives off through what is left on the road.
+        Play.Put(game.bonusCoin, game.Player().transform.position + new Vector3(2f, 0f, 0f), game);
         Play.Do("wait 6");
         Assert.Equal("Map", Play.Scene);
+        Assert.Equal(0, Engine.errors);
     }
 
     [Fact]
@@ -104,6 +107,13 @@ public class GameplayTests
         var game = Play.Level(1, quiet: true);
         var player = game.Player();
         var enemy = Play.Put(game.levels[3].difficultyStates[1].enemies[0], player.transform.position + new Vector3(12f, 0f, 0f), game);
+        // An arrow's hit is still heard once the arrow is gone.
+        var arrow = Object.Instantiate(enemy.GetComponent<BasicEnemyAI>().projectile);
+        var hitSound = arrow.GetComponent<LinearProjectile>().hitSound;
+        arrow.GetComponent<LinearProjectile>().Setup(game, player.transform.position + new Vector3(2f, 0f, 0f), player.transform.position);
+        Play.Do("wait 0.3");
+        Assert.True(arrow == null);
+        Assert.Contains(Object.FindObjectsOfType(typeof(AudioSource)), source => ((AudioSource)source).played.Contains(hitSound));
         Play.Do("wait 6");
         Assert.True(enemy.transform.position.x < player.transform.position.x + 12f);
         Assert.True(player.GetComponent<LivesContainer>().Lives() < 3);
@@ -193,6 +203,20 @@ public class GameplayTests
     }
 
     [Fact]
+    public void AFinishedArcadeLevelThatRunsDryCreditsItsGearsOnce()
+    {
+        var game = Play.Level(1, immortal: true, quiet: true);
+        for (int i = 0; i < game.levels[1].difficultyStates.Length; i++)
+            game.levels[1].difficultyStates[i].durationDistance = 50;
+        game.ApplyGear(4);
+        while (!GameObject.Find("gameOver") && Time.timeSinceLevelLoad < 120f)
+            Play.Do("wait 1");
+        Assert.Contains(UnityEngine.Analytics.Analytics.events, e => e.name == "GameFinishStory");
+        Assert.Equal("4", Play.Text("textGOGearsTotal"));
+        Assert.Equal(4, PlayerPrefs.GetInt("Gears"));
+    }
+
+    [Fact]
     public void TheBackgroundScrollsWithTheRoadAndSpawnsDecorations()
     {
         Play.Level(1, immortal: true, quiet: true);
@@ -209,10 +233,16 @@ public class GameplayTests
     }
 
     [Fact]
-    public void RammingDamageIsHalfTheWeaponDamageRoundedToEvenAndAtLeastOne()
+    public void RammingDamageIsHalfTheWeaponDamageRoundedToEvenAndAtLeastOneAndHitsOnce()
     {
         var game = Play.Level(1, immortal: true, quiet: true);
         var player = game.Player().GetComponent<PlayerController>();
+        // An enemy met while steering is hurt once, not again on the next frame of the contact.
+        var biker = Play.Put(game.levels[3].difficultyStates[1].enemies[0], new Vector3(0f, 6f, 0f), game);
+        Play.Do("wait 0.6", "key UpArrow", "wait 0.13");
+        biker.transform.position = new Vector3(player.transform.position.x, 0f, 0f);
+        Play.Do("wait 0.1");
+        Assert.Equal(1, biker.GetComponent<LivesContainer>().Lives());
         foreach (var (weapon, damage) in new[] { (1, 1), (3, 2), (5, 2), (7, 4) })
         {
             player.carLevels[0].weaponDamage = weapon;

@@ -57,7 +57,8 @@ public class MapTests
         Assert.Equal("30", Play.Text("cost"));
         Assert.Equal("+10", Play.Text("healthInc"));
 
-        Play.Do("click buttonUpgrade", "wait 0.6");
+        // A second click before the upgrade's animation ends is charged the next level's cost.
+        Play.Do("click buttonUpgrade", "click buttonUpgrade", "wait 0.6");
         Assert.Equal(70, PlayerPrefs.GetInt("Gears"));
         Assert.Equal(1, PlayerPrefs.GetInt("PlayerLevel"));
         Assert.Equal("40", Play.Text("health"));

@@ -136,6 +136,17 @@ namespace UnityEngine
         public readonly List<AudioClip> played = new List<AudioClip>();
 
         public void PlayOneShot(AudioClip clip) => played.Add(clip);
+
+        /// <summary>
+        /// Plays the clip on a new object at the point, which goes once the clip has played.
+        /// </summary>
+        public static void PlayClipAtPoint(AudioClip clip, Vector3 position)
+        {
+            var source = new GameObject("One shot audio").AddComponent<AudioSource>();
+            source.transform.position = position;
+            source.PlayOneShot(clip);
+            Destroy(source.gameObject, clip.length);
+        }
     }
 
     public abstract class Collider2D : Behaviour

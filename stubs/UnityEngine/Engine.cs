@@ -25,6 +25,7 @@ namespace UnityEngine
 
         internal static readonly List<GameObject> objects = new List<GameObject>();
         internal static readonly List<Object> destroyQueue = new List<Object>();
+        internal static readonly List<(Object obj, float at)> destroyLater = new List<(Object, float)>();
         internal static string sceneForNewObjects;
         internal static bool building;
         internal static string activeScene;
@@ -112,6 +113,7 @@ namespace UnityEngine
             routines.Clear();
             contacts.Clear();
             destroyQueue.Clear();
+            destroyLater.Clear();
             pendingSingle = activeScene = sceneForNewObjects = null;
             pendingAdditive.Clear();
             pendingUnload.Clear();
@@ -236,6 +238,8 @@ namespace UnityEngine
 
         private static void EndOfFrame()
         {
+            destroyQueue.AddRange(destroyLater.Where(d => d.at <= Time.time).Select(d => d.obj));
+            destroyLater.RemoveAll(d => d.at <= Time.time);
             while (destroyQueue.Count > 0)
             {
                 var batch = destroyQueue.ToList();

@@ -43,6 +43,11 @@ namespace UnityEngine
         }
 
         /// <summary>
+        /// Removes the object at the end of the first frame that is t seconds of scaled time away.
+        /// </summary>
+        public static void Destroy(Object obj, float t) => Engine.destroyLater.Add((obj, Time.time + t));
+
+        /// <summary>
         /// Active objects only: GameObjects when asked for them, otherwise the components of that type.
         /// </summary>
         public static Object[] FindObjectsOfType(Type type)
