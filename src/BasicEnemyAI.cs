@@ -396,10 +396,10 @@ public class BasicEnemyAI : MonoBehaviour {
         if (!isCar) {
             var obstacles = gameplay.Obstacles();
             foreach (var obs in obstacles) {
-                Rect ren;
+                Rect obstacleRect;
                 // Reacts only to obstacles within four collider widths. The loop stops at the
                 // first near obstacle even if it is single-laned, so no jump happens then.
-                if (IsObstacleAhead(collider, obs, out ren) && ren.xMin - collider.xMax < collider.width * 4) {
+                if (IsObstacleAhead(collider, obs, out obstacleRect) && obstacleRect.xMin - collider.xMax < collider.width * 4) {
                     if (!obs.GetComponent<Obstacle>().doubleLaned) break;
                     {
                         var state = animator.GetCurrentAnimatorStateInfo(0);
@@ -419,8 +419,8 @@ public class BasicEnemyAI : MonoBehaviour {
                     var obstacles = gameplay.Obstacles();
                     foreach (var obs in obstacles) {
                         if (foundObstacle) break;
-                        Rect ren;
-                        foundObstacle = IsObstacleAhead(collider, obs, out ren);
+                        Rect obstacleRect;
+                        foundObstacle = IsObstacleAhead(collider, obs, out obstacleRect);
                     }
                 }
 

@@ -32,11 +32,11 @@ public class DifficultySwitch : MonoBehaviour {
 		dir = 1;
 		// currentState already equals the initial index, so a saved value equal to it does nothing
 		// and the handle isn't animated.
-		StateState(PlayerPrefs.GetInt("Difficulty", initialStateIndex));
+		SetState(PlayerPrefs.GetInt("Difficulty", initialStateIndex));
 		switchHandle.GetComponent<Button>().onClick.AddListener(OnClick);
 	}
 
-	void StateState(int state) {
+	void SetState(int state) {
 		if (state == currentState)
 			return;
 		
@@ -79,6 +79,6 @@ public class DifficultySwitch : MonoBehaviour {
 			index = currentState + 1;
 			dir = 1;
 		}
-		StateState(index);
+		SetState(index);
 	}
 }

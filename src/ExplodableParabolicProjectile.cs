@@ -36,7 +36,7 @@ public class ExplodableParabolicProjectile : MonoBehaviour
 
     public AudioClip explodeSound;
 
-    private float initialMagnitude;
+    private float initialDist;
 
     public void Setup(GameplayController gp, Vector3 originPos, Vector3 targetPos)
     {
@@ -49,7 +49,7 @@ public class ExplodableParabolicProjectile : MonoBehaviour
         // Half the horizontal span is where the arc peaks. For origin x=0 and target x=4 it is 2.
         extremum = Mathf.Abs(projectile.transform.position.x - target.x) / 2f;
         float distance = Vector3.Distance(originPos, targetPos);
-        initialMagnitude = distance;
+        initialDist = distance;
         // Stretches short throws so that they last at least minimalAirTime. With distance 1 and
         // speed 0.5 the flight takes 2 s; with minimalAirTime 3, linearSpeed becomes 1/3.
         if (distance / speed < minimalAirTime)
@@ -118,7 +118,7 @@ public class ExplodableParabolicProjectile : MonoBehaviour
         if (destinationMark && DoBlinkDestinationMark)
         {
             // The alpha goes from 0 at launch towards 1 at the target.
-            destinationMark.GetComponent<SpriteRenderer>().color = new Color(1, 1, 1, 1 - (distanceToDestination / initialMagnitude));
+            destinationMark.GetComponent<SpriteRenderer>().color = new Color(1, 1, 1, 1 - (distanceToDestination / initialDist));
         }
     }
 }

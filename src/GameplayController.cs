@@ -730,12 +730,12 @@ public class GameplayController : MonoBehaviour
 
         int bestScore = PlayerPrefs.GetInt("BestScore", 0);
         int gearsEarned = gears;
-        float tempMultiplier = 1.0f;
+        float scoreMultiplier = 1.0f;
         switch (difficulty)
         {
-            case 0: tempMultiplier = 2.0f; break;
-            case 1: tempMultiplier = 1.5f; break;
-            case 2: tempMultiplier = 1.0f; break;
+            case 0: scoreMultiplier = 2.0f; break;
+            case 1: scoreMultiplier = 1.5f; break;
+            case 2: scoreMultiplier = 1.0f; break;
         }
 
         textGOGears.text = gearsEarned.ToString();
@@ -746,11 +746,11 @@ public class GameplayController : MonoBehaviour
 
         textGOGearsTotal.text = totalGears.ToString();
 
-        int temp = score;
+        int baseScore = score;
         // The multiplier is applied to the score before it is compared with the best score, so the
         // saved best already includes it.
-        score = (int)(score * tempMultiplier);
-        textGOScore.text = temp.ToString() + " x " + tempMultiplier.ToString() + " = " + score.ToString();
+        score = (int)(score * scoreMultiplier);
+        textGOScore.text = baseScore.ToString() + " x " + scoreMultiplier.ToString() + " = " + score.ToString();
         if (score > bestScore)
         {
             if (!dontSaveProgress)

@@ -7,7 +7,7 @@ using UnityEngine.UI;
 public class LegrethaTalk : MonoBehaviour {
 	public AudioClip[] speech;
 	private float messageTick;
-	private AudioClip speach;
+	private AudioClip currentSpeech;
 	private Animator animator;
 	private int appear;
 	private int disappear;
@@ -37,7 +37,7 @@ public class LegrethaTalk : MonoBehaviour {
 			Prepare();
 		gameObject.SetActive(true);
 		animator.SetTrigger(appear);
-		speach = speech[Random.Range(0, speech.Length)];
+		currentSpeech = speech[Random.Range(0, speech.Length)];
 		// 0 means the speech hasn't started; Speak sets the real start time.
 		messageTick = 0.0f;
 	}
@@ -48,13 +48,13 @@ public class LegrethaTalk : MonoBehaviour {
     public void Speak() {
 		if (!animator.GetBool(hiding)) {
 			messageTick = Time.timeSinceLevelLoad;
-        	GetComponent<AudioSource>().PlayOneShot(speach);
+        	GetComponent<AudioSource>().PlayOneShot(currentSpeech);
         }
     }
 	
 	private void Update() {
 		if (!(messageTick == 0.0f))
-			if (!animator.GetBool(hiding) && Time.timeSinceLevelLoad - messageTick > speach.length) {
+			if (!animator.GetBool(hiding) && Time.timeSinceLevelLoad - messageTick > currentSpeech.length) {
 				animator.SetTrigger(disappear);
 				animator.SetBool(hiding, true);
 			}

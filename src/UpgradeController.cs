@@ -194,7 +194,7 @@ public class UpgradeController : MonoBehaviour
     {
         // orthographicSize is half the view height, so this is the full height; size 5 at 16:9
         // gives 17.8 by 10.
-        float scrWidth = 2 * Camera.main.orthographicSize;
-        bg.Resize(scrWidth * Camera.main.aspect, scrWidth);
+        float screenHeight = 2 * Camera.main.orthographicSize;
+        bg.Resize(screenHeight * Camera.main.aspect, screenHeight);
     }
 }
