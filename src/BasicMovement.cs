@@ -146,7 +146,7 @@ public class BasicMovement : MonoBehaviour {
         isBouncing = true;
 
         // Returns 1 when heading back to a lower-numbered lane (upward) and -1 otherwise.
-        return (int) curLane <= (int) prevLane ? 1 : -1;
+        return curLane <= prevLane ? 1 : -1;
     }
 
     public bool IsInScreen() {

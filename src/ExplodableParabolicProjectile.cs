@@ -104,10 +104,10 @@ public class ExplodableParabolicProjectile : MonoBehaviour
         if (distanceToDestination < Mathf.Max(velocity.x, velocity.y) * destinationToleranceKoeff)
         {
             projectile.transform.rotation = Quaternion.identity;
-            var phexplode = Instantiate(explosion, explosionPos.position, Quaternion.identity);
-            phexplode.GetComponent<ObjectDestroy>().bornSound = explodeSound;
-            phexplode.GetComponent<AudioSource>().PlayOneShot(phexplode.GetComponent<ObjectDestroy>().bornSound);
-            phexplode.GetComponent<ObjectMove>().Setup(gameplay);
+            var explosionObject = Instantiate(explosion, explosionPos.position, Quaternion.identity);
+            explosionObject.GetComponent<ObjectDestroy>().bornSound = explodeSound;
+            explosionObject.GetComponent<AudioSource>().PlayOneShot(explosionObject.GetComponent<ObjectDestroy>().bornSound);
+            explosionObject.GetComponent<ObjectMove>().Setup(gameplay);
             Destroy(gameObject);
         }
 

@@ -37,11 +37,11 @@ public class ExplodableStillProjectile : MonoBehaviour
             return;
         }
 
-        var phexplode = Instantiate(explosion, explosionPos.position, Quaternion.identity);
-        phexplode.GetComponent<ObjectDestroy>().bornSound = explodeSound;
-        phexplode.GetComponent<AudioSource>().PlayOneShot(phexplode.GetComponent<ObjectDestroy>().bornSound);
+        var explosionObject = Instantiate(explosion, explosionPos.position, Quaternion.identity);
+        explosionObject.GetComponent<ObjectDestroy>().bornSound = explodeSound;
+        explosionObject.GetComponent<AudioSource>().PlayOneShot(explosionObject.GetComponent<ObjectDestroy>().bornSound);
         // The explosion also gets the gameplay reference so it scrolls along with the road.
-        phexplode.GetComponent<ObjectMove>().Setup(gameplay);
+        explosionObject.GetComponent<ObjectMove>().Setup(gameplay);
         Destroy(gameObject);
     }
 }

@@ -526,7 +526,7 @@ public class GameplayController : MonoBehaviour
         textGears.text = gears.ToString();
         textSpeed.text = ((int)(GetCurrentRoadSpeed() * metersPerUnit * 60f * 60f / 1000f)).ToString();
         if (totalDistance != 0)
-            progressionCar.anchoredPosition = new Vector2((distance > totalDistance) ? 260f : ((float)(140f + 1f / totalDistance * distance * 120f)), progressionCar.anchoredPosition.y);
+            progressionCar.anchoredPosition = new Vector2((distance > totalDistance) ? 260f : (140f + 1f / totalDistance * distance * 120f), progressionCar.anchoredPosition.y);
 
         if (fuel / maxFuelLiters > partOfLeftFuelToDecSpeed)
         {
@@ -542,7 +542,7 @@ public class GameplayController : MonoBehaviour
         if (gamePlayer)
         {
             LivesContainer lives = gamePlayer.GetComponent<LivesContainer>();
-            barHealth.fillAmount = (float)lives.Lives() / (float)lives.maxLives;
+            barHealth.fillAmount = (float)lives.Lives() / lives.maxLives;
             barHealth.color = Color.Lerp(Color.red, new Color(235f / 255f, 161f / 255f, 24f / 255f), barHealth.fillAmount);
         }
 

@@ -53,7 +53,7 @@ public class LegrethaTalk : MonoBehaviour {
     }
 	
 	private void Update() {
-		if (!(messageTick == 0.0f))
+		if (messageTick != 0.0f)
 			if (!animator.GetBool(hiding) && Time.timeSinceLevelLoad - messageTick > currentSpeech.length) {
 				animator.SetTrigger(disappear);
 				animator.SetBool(hiding, true);

@@ -114,18 +114,16 @@ public class ParabolicProjectile : MonoBehaviour
     {
         if (other)
         {
-            var phitEffect = hitEffect;
-            if (phitEffect)
+            if (hitEffect)
             {
-                Instantiate(phitEffect, projectile.transform.position, Quaternion.identity);
+                Instantiate(hitEffect, projectile.transform.position, Quaternion.identity);
             }
         }
         else
         {
-            var phitEffect = missEffect;
-            if (phitEffect)
+            if (missEffect)
             {
-                Instantiate(phitEffect, projectile.transform.position, Quaternion.identity);
+                Instantiate(missEffect, projectile.transform.position, Quaternion.identity);
             }
         }
 

@@ -45,10 +45,9 @@ public class VehicleDoSmoke : MonoBehaviour
         if (prevLives != lives.Lives())
         {
             prevLives = lives.Lives();
-            var phgibs = gibs;
-            if (phgibs)
+            if (gibs)
             {
-                Instantiate(phgibs, transform.position, Quaternion.identity);
+                Instantiate(gibs, transform.position, Quaternion.identity);
             }
         }
         float sinceUpdate = Time.timeSinceLevelLoad - tick;
