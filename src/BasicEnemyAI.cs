@@ -320,13 +320,13 @@ public class BasicEnemyAI : MonoBehaviour {
         // Goes down half the time, or up otherwise; from lane 0 it always goes down.
         if (UnityEngine.Random.Range(0, 2) == 1 && move.CurrentLane() != BasicMovement.MaxLane()) {
             move.GoToLane(move.CurrentLane() + 1);
-            animator.SetTrigger("down");
+            animator.SetTrigger(downId);
         } else if (move.CurrentLane() != 0) {
             move.GoToLane(move.CurrentLane() - 1);
-            animator.SetTrigger("up");
+            animator.SetTrigger(upId);
         } else {
             move.GoToLane(move.CurrentLane() + 1);
-            animator.SetTrigger("down");
+            animator.SetTrigger(downId);
         }
     }
 
